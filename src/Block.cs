@@ -79,7 +79,7 @@ public class Block : MonoBehaviour
         properties = ModeController.Instance.GetCurrentBlockProperties(id);
         // Picks a random direction at radius 7 and mirrors it through the vertical axis, so the
         // block sweeps straight across the stack's center.
-        if (ModeController.Instance.mode == ModeController.GameMode.ROTATE) {
+        if (ModeController.Instance.mode == ModeController.GameMode.LADDER) {
             Vector2 dir = UnityEngine.Random.insideUnitCircle.normalized;
             dir *= 7;
             properties.startPosition = new Vector3(dir.x, properties.startPosition.y, dir.y);
@@ -380,7 +380,7 @@ public class Block : MonoBehaviour
                     perfectPositionOrEuler.y = transform.position.y;
                 }
             }
-            else if (ModeController.Instance.mode == ModeController.GameMode.ROTATE) {
+            else if (ModeController.Instance.mode == ModeController.GameMode.LADDER) {
                 GameObject prevBlock = GameController.Instance.blocks[GameController.Instance.blocks.Count - 2];
                 // Aims straight above the previous block, at this block's own height.
                 perfectPositionOrEuler = prevBlock.transform.position.ModY(transform.position.y);

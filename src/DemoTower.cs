@@ -241,8 +241,8 @@ public class DemoTower : MonoBehaviour
 
     void UpdateLockedInfo()
     {
-        // NORMAL mode shows no needed-blocks count or price while locked.
-        if (mode != ModeController.GameMode.NORMAL)
+        // TUBE mode shows no needed-blocks count or price while locked.
+        if (mode != ModeController.GameMode.TUBE)
         {
             blocks.transform.parent.parent.gameObject.SetActive(true);
             // The count is not clamped, but a locked tower always has a positive remainder.

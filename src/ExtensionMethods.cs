@@ -137,7 +137,7 @@ public static class ExtensionMethods
         return color;
     }
 
-    public static Vector3 VectorMultiply(Vector3 a, Vector3 b)
+    public static Vector3 VectorMultiply(this Vector3 a, Vector3 b)
     {
         return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
     }

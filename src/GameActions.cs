@@ -120,9 +120,9 @@ public class GameActions : MySingleton<GameActions>
             // The banner is removed before the full-screen ad is shown.
             HZBannerAd.Destroy();
 
-            if (TapJoyWrapper.Manager.favorTapJoy)
+            if (Umbrella.TapJoyWrapper.Manager.favorTapJoy)
             {
-                print("TAPJOY FAVOR: " + TapJoyWrapper.Manager.favorTapJoy);
+                print("TAPJOY FAVOR: " + Umbrella.TapJoyWrapper.Manager.favorTapJoy);
 
                 // When Tapjoy is favored it is tried first, with Heyzap as the fallback. Otherwise
                 // the order is reversed.

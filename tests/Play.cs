@@ -51,7 +51,8 @@ public static class Play
     }
 
     /// <summary>
-    /// The game scene in a mode, past the first game so no perfect-hit info is shown.
+    /// The game scene in a mode, loaded from the menu as the game does, past the first game so no
+    /// perfect-hit info is shown.
     /// </summary>
     public static void Game(ModeController.GameMode mode, bool rapid = false, Action prefs = null)
     {
@@ -60,7 +61,7 @@ public static class Play
         PlayerPrefs.SetInt("currentMode", (int)mode);
         PlayerPrefs.SetInt("isRapid", rapid ? 1 : 0);
         prefs?.Invoke();
-        Scenes.Register();
+        Host.Start();
         Engine.LoadScene(1);
         Host.Frames(1);
     }

@@ -223,7 +223,7 @@ public static class Scenes
         cc.bg = GameObject.Find("bgGrad").transform;
 
         Material floorMat = Mat("floor");
-        Cube("ground", null, new Vector3(0, -0.5f, 0), new Vector3(3, 1, 3), floorMat).tag = "floor";
+        Cube("ground", null, new Vector3(0, -0.5f, 0), new Vector3(2, 1, 2), floorMat).tag = "floor";
         GameObject catcher = Cube("catcher", null, new Vector3(0, -20, 0), new Vector3(200, 1, 200), floorMat);
         catcher.AddComponent<Ground>();
 
@@ -326,7 +326,7 @@ public static class Scenes
 
     /// <summary>
     /// TUBE: a pair of cubes on opposite sides of the axis turns in place; stop it in line with
-    /// the pair below.
+    /// the pair below. One pair lies ready, clear of the platform.
     /// </summary>
     static ModeController Tube(Transform prefabs, Material material)
     {
@@ -335,18 +335,20 @@ public static class Scenes
         Block block = pair.AddComponent<Block>();
         block.movementType = Block.MovementType.ROTATE;
         block.isCombined = true;
-        foreach (float side in new[] { -1.5f, 1.5f })
+        foreach (float side in new[] { -2.5f, 2.5f })
         {
             GameObject part = Cube("part", pair.transform, new Vector3(side, 0, 0), Vector3.one, material);
             part.GetComponent<BoxCollider>().enabled = false;
         }
-        pair.transform.position = new Vector3(0, 0.5f, 0);
+        pair.transform.position = new Vector3(0, 1.5f, 0);
         var turning = new BlockProperties
         {
-            blockPrefab = pair, startPosition = new Vector3(0, 0.5f, 0), targetPosition = new Vector3(0, 0.5f, 0),
+            blockPrefab = pair, startPosition = new Vector3(0, 1.5f, 0), targetPosition = new Vector3(0, 1.5f, 0),
             scale = Vector3.one, rotation = new Vector3(0, 360, 0), perfectTolerance = 8f
         };
-        return Mode(ModeController.GameMode.TUBE, 1, new[] { turning });
+        ModeController mc = Mode(ModeController.GameMode.TUBE, 1, new[] { turning });
+        StartBlocks(mc, material, (new Vector3(-2.5f, 0.5f, 0), Vector3.one), (new Vector3(2.5f, 0.5f, 0), Vector3.one));
+        return mc;
     }
 
     /// <summary>

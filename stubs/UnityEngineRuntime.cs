@@ -24,7 +24,6 @@ namespace UnityEngine
         public const float frameTime = 1f / 60f;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => frameTime;
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
         public static int frameCount { get; private set; }
@@ -45,7 +44,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     /// <summary>
     /// The host sets the pointer, the buttons and the keys; the Down and Up forms are true on the
@@ -82,8 +81,6 @@ namespace UnityEngine
         public static bool GetButton(string buttonName) => held.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => held.Contains(buttonName) && !wasHeld.Contains(buttonName);
         public static bool GetButtonUp(string buttonName) => !held.Contains(buttonName) && wasHeld.Contains(buttonName);
-        public static bool GetKey(KeyCode key) => GetButton("key:" + key);
-        public static bool GetKeyDown(KeyCode key) => GetButtonDown("key:" + key);
         public static bool GetKeyUp(KeyCode key) => GetButtonUp("key:" + key);
     }
 
@@ -122,7 +119,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Application.Log(message + string.Empty, string.Empty, LogType.Log);
         public static void LogWarning(object message) => Application.Log(message + string.Empty, string.Empty, LogType.Warning);
-        public static void LogError(object message) => Application.Log(message + string.Empty, string.Empty, LogType.Error);
         public static void LogException(Exception e) => Application.Log("[exception] " + e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception);
     }
 
@@ -135,7 +131,6 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => ints.TryGetValue(key, out int v) ? v : defaultValue;
         public static void SetInt(string key, int value) { ints[key] = value; }
-        public static bool HasKey(string key) => ints.ContainsKey(key);
         public static void DeleteAll() { ints.Clear(); }
     }
 

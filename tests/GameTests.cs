@@ -31,6 +31,8 @@ public class GameTests
         Host.Frames(30);
         Assert.Equal(GameController.GamePhase.PLAYING, Play.Gc.phase);
         Assert.True(Camera.main.transform.position.y > camY);
+        Play.GameOver();
+        Assert.True(Play.Printed("[gplay] submit score " + Play.Gc.score + " to CgkIlb_mode" + (int)mode + "\n"));
         Assert.Empty(Play.errors);
     }
 

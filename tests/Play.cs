@@ -112,6 +112,11 @@ public static class Play
     public static void Miss()
     {
         Block b = Current;
+        if (b.movementType == Block.MovementType.ROTATE)
+        {
+            TapAtTurn(Gc.blocks[Gc.blocks.Count - 2].transform.rotation * Quaternion.Euler(0, 90, 0));
+            return;
+        }
         Until(() => b == Current && Mathf.Abs(b.transform.position.x) + Mathf.Abs(b.transform.position.z) > 6f);
         Host.Tap();
     }

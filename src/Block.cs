@@ -57,14 +57,14 @@ public class Block : MonoBehaviour
     bool shouldCount = true;
     public bool randomStartRotation;
     float moveDistance;
+    UnityAction onFall;
 
     //************************************************************
 
     private void Awake()
     {
-        // This lambda is never unsubscribed; Stop later removes only a Stop handler, so each block
-        // keeps reacting to every later fall event.
-        EventsManager.Instance.onBlockFall += () => {
+        // Kept so that Stop can unsubscribe it together with the touch handler.
+        EventsManager.Instance.onBlockFall += onFall = () => {
             shouldCount = false;
             Stop();
         };
@@ -178,10 +178,9 @@ public class Block : MonoBehaviour
             }
         }
 
-        // The && binds only to the z test, so the x tilt and below-ground checks fire in any
-        // phase.
+        // A tilt past 20 degrees or a drop below ground is a fall, only while playing.
         if (GameController.Instance.phase == GameController.GamePhase.PLAYING && 
-        (transform.eulerAngles.z > 20 && transform.eulerAngles.z < 340) || (transform.eulerAngles.x < 340 && transform.eulerAngles.x > 20) || transform.position.y < -1)
+        ((transform.eulerAngles.z > 20 && transform.eulerAngles.z < 340) || (transform.eulerAngles.x < 340 && transform.eulerAngles.x > 20) || transform.position.y < -1))
         {
             EventsManager.Instance.onBlockFall.SafeInvoke();
         }
@@ -209,7 +208,8 @@ public class Block : MonoBehaviour
                 rend.material.color = color.ToSolid();
             }
             transform.localScale = properties.scale;
-            EventsManager.Instance.onBlockFall -= Stop;
+            EventsManager.Instance.onBlockFall -= onFall;
+            TouchController.Instance.onTouch -= Stop;
             moving = false;
             // Becomes non-kinematic only after it has stopped moving, so physics takes over from
             // the landing spot.

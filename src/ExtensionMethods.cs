@@ -79,15 +79,15 @@ public static class ExtensionMethods
     }
 
     /// <summary>
-    /// This truncates rather than rounds, using the invariant-culture text form of the number. For
-    /// example, 0.10299 with 3 places gives 0.102.
+    /// This truncates rather than rounds, using the invariant-culture fixed-point text of the
+    /// number. For example, 0.10299 with 3 places gives 0.102, and -1.5 with 0 places gives -1.
     /// </summary>
     public static float Floor(this float toRound, int decimalPlace)
     {
 
         float Rounded = Mathf.Floor(toRound);
 
-        string[] parts = toRound.ToString(CultureInfo.InvariantCulture).Split(".".ToCharArray());
+        string[] parts = toRound.ToString("0.#########", CultureInfo.InvariantCulture).Split(".".ToCharArray());
         // Whole numbers have no decimal part, so the floored value is returned as is.
         if (parts.Length < 2) return Rounded;
 
@@ -95,7 +95,7 @@ public static class ExtensionMethods
 
         Decimal = Decimal.Substring(0, decimalPlace <= Decimal.Length ? decimalPlace : Decimal.Length);
 
-        float RoundedWithDecimal = float.Parse(Rounded.ToString(CultureInfo.InvariantCulture) + "." + Decimal.ToString(), CultureInfo.InvariantCulture);
+        float RoundedWithDecimal = float.Parse(parts[0] + "." + Decimal.ToString(), CultureInfo.InvariantCulture);
 
         return RoundedWithDecimal;
     }

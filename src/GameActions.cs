@@ -152,8 +152,8 @@ public class GameActions : MySingleton<GameActions>
                 }
                 else
                 {
-                    MenuController.placementGameOver.Show(null);
-                    PlayerPrefs.SetInt("adCount", 0);
+                    if (MenuController.placementGameOver.Show(null))
+                        PlayerPrefs.SetInt("adCount", 0);
 
                 }
 

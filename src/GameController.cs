@@ -124,6 +124,12 @@ public class GameController : MySingleton<GameController>
         
     }
 
+    void OnDestroy()
+    {
+        // Each load makes a new render texture, so the old one is freed with its scene.
+        rt.Release();
+    }
+
 
     public void Start()
     {

@@ -265,6 +265,7 @@ public class MenuController : MySingleton<MenuController>
         {
             // A new drag rebases on the camera's current spot and cancels leftover fling velocity.
             touchStart = Input.mousePosition;
+            previousFrameInputX = Input.mousePosition.x;
             camOriginPosition = mainCam.transform.localPosition;
             mainCam.GetComponent<Rigidbody>().velocity = Vector3.zero;
         }

@@ -36,12 +36,14 @@ public class UIEffect : MonoBehaviour
 
         while (true)
         {
-            // Exact comparison ends the loop because MoveTowards lands exactly on the target.
-            while (tm.color != currentTarget)
+            // Exact comparison ends the loop because MoveTowards lands exactly on the target. It
+            // runs at least once, so equal colours still wait a frame instead of spinning.
+            do
             {
                 tm.color = Vector4.MoveTowards(tm.color, currentTarget, speed * 0.01f);
                 yield return new WaitForEndOfFrame();
             }
+            while (tm.color != currentTarget);
 
             currentTarget = (currentTarget == clear) ? colored : clear;
         }

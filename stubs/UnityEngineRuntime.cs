@@ -250,6 +250,11 @@ namespace UnityEngine
             pixels ??= new Color[width * height];
             return true;
         }
+
+        public void Release()
+        {
+            pixels = null;
+        }
     }
 
     public class Texture2D : Texture

@@ -44,6 +44,10 @@ public class GameTests
         Play.NextBlock();
         Play.GameOver();
         Host.Frames(200);
+        int falls = 0;
+        EventsManager.Instance.onBlockFall += () => falls++;
+        Host.Frames(10);
+        Assert.Equal(0, falls);
         Assert.Equal(5, PlayerPrefs.GetInt("bestMode1"));
         Assert.Equal(Play.Gc.blockCount, PlayerPrefs.GetInt("placedBlocks"));
         Assert.Equal(2, PlayerPrefs.GetInt("totalGames"));
@@ -54,6 +58,8 @@ public class GameTests
         Assert.True(Camera.main.fieldOfView > 60f);
         Assert.NotNull(GameObject.Find("endPanel"));
         Assert.Equal(0.1f, GameObject.Find("score").GetComponent<RectTransform>().anchorMin.x);
+        Assert.Equal(-1.5f, (-1.5f).Floor(2));
+        Assert.Equal(0f, 1.5E-05f.Floor(1));
         GameController old = Play.Gc;
         Host.Tap();
         Play.Reloaded(old);

@@ -254,6 +254,9 @@ public class MenuTests
         Play.Until(() => Play.Text("news") == "R NEW: HARDCORE MODE IN EVERY TOWE", 30);
         Play.Until(() => Col("tapToPlay").a == 0f, 60);
         Play.Until(() => Col("tapToPlay").a == 1f, 60);
+        UIEffect still = GameObject.Find("swipe").AddComponent<UIEffect>();
+        still.alpha = 1f;
+        Assert.True(System.Threading.Tasks.Task.Run(() => Host.Frames(2)).Wait(5000), "flashing at its own alpha froze");
         Play.Game(Mode.CROSS);
         var buts = (RectTransform)Object.FindObjectOfType<GameActions>().endPanel.transform.GetChild(0);
         Play.GameOver();

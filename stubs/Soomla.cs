@@ -25,13 +25,9 @@ namespace Soomla.Store
     public abstract class VirtualItem
     {
         public string ItemId { get; private set; }
-        public string Name { get; private set; }
-        public string Description { get; private set; }
 
         protected VirtualItem(string name, string description, string itemId)
         {
-            Name = name;
-            Description = description;
             ItemId = itemId;
         }
     }
@@ -101,14 +97,12 @@ namespace Soomla.Store
 
     public class MarketItem
     {
-        public string ProductId { get; private set; }
         public double Price { get; private set; }
         // Empty until the store has fetched the market details (Initialize).
         public string MarketPriceAndCurrency { get; set; }
 
         public MarketItem(string productId, double price)
         {
-            ProductId = productId;
             Price = price;
         }
     }

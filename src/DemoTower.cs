@@ -140,8 +140,8 @@ public class DemoTower : MonoBehaviour
             }
             else
             {
-                // Mode 0 is unlocked through the page-visit route instead of a store purchase.
-                if ((int)mode != 0)
+                // The tube mode is unlocked through the page-visit route instead of a store purchase.
+                if (mode != ModeController.GameMode.TUBE)
                 {
                     StoreInventory.BuyItem(soomlaItemID);
                     // The lock stays on until one of the four store callbacks below fires. Each

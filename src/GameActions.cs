@@ -73,7 +73,7 @@ public class GameActions : MySingleton<GameActions>
             HZBannerAd.SetDisplayListener(bannerListener);
             HZBannerAd.ShowWithOptions(new HZBannerShowOptions
             {
-                Position = "bottom"
+                Position = HZBannerShowOptions.POSITION_BOTTOM
             });
         }
 

@@ -87,7 +87,7 @@ public class GameController : MySingleton<GameController>
         rt = new RenderTexture(Screen.width * 2, Screen.height, 24);
         rt.Create();
 
-		ModeController.GameMode currMode = (ModeController.GameMode)PlayerPrefs.GetInt("currentMode", 1);
+		ModeController.GameMode currMode = (ModeController.GameMode)PlayerPrefs.GetInt("currentMode", (int)ModeController.GameMode.CROSS);
         // First throws if no controller matches the saved mode, so exactly one controller per mode
         // must exist in the array.
         modeControllers.First(t => t.mode == currMode).gameObject.SetActive(true);

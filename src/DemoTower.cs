@@ -311,7 +311,7 @@ public class DemoTower : MonoBehaviour
         state = ModeState.UNLOCKED_BOOMED;
         // The explosion uses a copy of the cubes. The original cubes stay in place for the build
         // animation started below.
-        GameObject cubesOb = Instantiate(cubes.gameObject, cubes.position, cubes.rotation) as GameObject;
+        GameObject cubesOb = Instantiate(cubes.gameObject, cubes.position, cubes.rotation);
 
         foreach (Transform cube in cubesOb.transform)
         {

@@ -95,7 +95,7 @@ public static class ExtensionMethods
 
         Decimal = Decimal.Substring(0, decimalPlace <= Decimal.Length ? decimalPlace : Decimal.Length);
 
-        float RoundedWithDecimal = float.Parse(parts[0] + "." + Decimal.ToString(), CultureInfo.InvariantCulture);
+        float RoundedWithDecimal = float.Parse(parts[0] + "." + Decimal, CultureInfo.InvariantCulture);
 
         return RoundedWithDecimal;
     }

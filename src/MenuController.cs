@@ -160,7 +160,7 @@ public class MenuController : MySingleton<MenuController>
     public void SwitchSounds()
     {
         // soundOff 0 means sound is on, and a missing key reads as 0, so sound starts on.
-        bool soundState = PlayerPrefs.GetInt("soundOff") == 0 ? true : false;
+        bool soundState = PlayerPrefs.GetInt("soundOff") == 0;
 
         if (soundState)
         {
@@ -305,14 +305,14 @@ public class MenuController : MySingleton<MenuController>
         {
             mainCam.GetComponent<Rigidbody>().velocity = Vector3.zero;
             float distance = Mathf.Abs(mainCam.transform.localPosition.x - minCamX);
-            snapSpeed = distance / (10);
+            snapSpeed = distance / 10;
             mainCam.transform.SetX(Mathf.MoveTowards(mainCam.transform.localPosition.x, minCamX, snapSpeed));
         }
         else if (mainCam.transform.localPosition.x > maxCamX)
         {
             mainCam.GetComponent<Rigidbody>().velocity = Vector3.zero;
             float distance = Mathf.Abs(mainCam.transform.localPosition.x - maxCamX);
-            snapSpeed = distance / (10);
+            snapSpeed = distance / 10;
             mainCam.transform.SetX(Mathf.MoveTowards(mainCam.transform.localPosition.x, maxCamX, snapSpeed));
 
         }

@@ -57,9 +57,9 @@ public class CameraController : MySingleton<CameraController>
 
     //*****************************************************
 
-    public void SetCamOffset(Transform offset)
+    public void SetCamOffset(Transform target)
     {
-        MySingleton<CameraController>.Instance.camOffset = Camera.main.transform.position.y - offset.position.y;
+        MySingleton<CameraController>.Instance.camOffset = Camera.main.transform.position.y - target.position.y;
     }
 
     //*****************************************************

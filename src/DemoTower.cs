@@ -149,7 +149,7 @@ public class DemoTower : MonoBehaviour
                     MenuController.Instance.EnableLock();
                     StoreEvents.OnMarketPurchase += OnMarketPurchase;
                     StoreEvents.OnMarketPurchaseCancelled += OnMarketPurchaseCancelled;
-                    StoreEvents.OnMarketPurchaseDeferred += OnMarketPurchaseDeff;
+                    StoreEvents.OnMarketPurchaseDeferred += OnMarketPurchaseDeferred;
                     StoreEvents.OnUnexpectedStoreError += OnMarketError;
                 }
                 else
@@ -160,7 +160,7 @@ public class DemoTower : MonoBehaviour
         }
     }
 
-    void OnMarketPurchaseDeff(PurchasableVirtualItem pvi,string s)
+    void OnMarketPurchaseDeferred(PurchasableVirtualItem pvi,string s)
     {
         MenuController.Instance.DisableLock();
         Unsub();
@@ -192,7 +192,7 @@ public class DemoTower : MonoBehaviour
     {
         StoreEvents.OnMarketPurchase -= OnMarketPurchase;
         StoreEvents.OnMarketPurchaseCancelled -= OnMarketPurchaseCancelled;
-        StoreEvents.OnMarketPurchaseDeferred -= OnMarketPurchaseDeff;
+        StoreEvents.OnMarketPurchaseDeferred -= OnMarketPurchaseDeferred;
         StoreEvents.OnUnexpectedStoreError -= OnMarketError;
     }
 
